@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CYVIVEX.SmartModelling.UI.NamingService;
-using CYVIVEX.SmartModelling.UI.Content.Services;
 using CYVIVEX.WPF.Gemini.Modules.UndoRedo;
 using CYVIVEX.SmartModelling.UI.ViewModel;
 
@@ -40,12 +38,12 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.InstanceEditor
             _oldValues.Clear();
             foreach(IInstanceViewModel instance in _instances)
             {
-                Modules.InheritanceGraph.ViewModels.Elements.PropertyViewModel property = ((Modules.InheritanceGraph.ViewModels.Elements.InstanceViewModel)instance)[_propertyName];
+                CYVIVEX.SmartModelling.UI.Modules.InheritanceGraph.ViewModels.Elements.PropertyViewModel property = ((CYVIVEX.SmartModelling.UI.Modules.InheritanceGraph.ViewModels.Elements.InstanceViewModel)instance)[_propertyName];
                 // Instances without this property are skipped and not recorded, so Undo leaves
                 // them untouched.
                 if(property != null)
                 {
-                    _oldValues.Add(instance as Modules.InheritanceGraph.ViewModels.Elements.InstanceViewModel, property.PropertyValue);
+                    _oldValues.Add(instance as CYVIVEX.SmartModelling.UI.Modules.InheritanceGraph.ViewModels.Elements.InstanceViewModel, property.PropertyValue);
                     property.PropertyValue = _value;
                 }
             }

@@ -41,14 +41,14 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.Actions
             // dependency.
             _queryItem.AreDirectDependenciesSpecified = true;
 
-            _editor.OnSmartModelChanged(_query, Delta.DependencyAdded.Instance);
+            _editor.OnSmartModelChanged(_query, CYVIVEX.SmartModelling.Common.SmartModels.Delta.DependencyAdded.Instance);
         }
 
         public void Undo()
         {
             // Undo removes only the item made by the latest Execute.
             _query.QueryItems.Remove(_queryItem);
-            _editor.OnSmartModelChanged(_query, Delta.DependencyRemoved.Instance);
+            _editor.OnSmartModelChanged(_query, CYVIVEX.SmartModelling.Common.SmartModels.Delta.DependencyRemoved.Instance);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.Actions
         {
             // The item object is kept, so Undo can add it back with its identity unchanged.
             _query.SmartModel.QueryItems.Remove(_item.SmartModel);
-            _editor.OnSmartModelChanged(_query.SmartModel, Common.SmartModels.Delta.DependencyRemoved.Instance);
+            _editor.OnSmartModelChanged(_query.SmartModel, CYVIVEX.SmartModelling.Common.SmartModels.Delta.DependencyRemoved.Instance);
         }
         public void Undo()
         {
@@ -34,7 +34,7 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.Actions
             // Set again on undo so the re-added item's dependencies count as specified, as for a
             // new item.
             _item.SmartModel.AreDirectDependenciesSpecified = true;
-            _editor.OnSmartModelChanged(_query.SmartModel, Common.SmartModels.Delta.DependencyAdded.Instance);
+            _editor.OnSmartModelChanged(_query.SmartModel, CYVIVEX.SmartModelling.Common.SmartModels.Delta.DependencyAdded.Instance);
         }
     }
 }

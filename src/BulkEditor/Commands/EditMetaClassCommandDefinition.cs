@@ -10,9 +10,9 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.Commands
     /// Exported as a meta class smart model command so it can be offered for a selected
     /// SMMetaClass.
     /// </summary>
-    [Export(typeof(ISmartModelCommand<Common.Models.SMMetaClass>))]
+    [Export(typeof(ISmartModelCommand<CYVIVEX.SmartModelling.Common.Models.SMMetaClass>))]
     [SelectedObjectCommandDefinition]
-    public class EditMetaClassCommandDefinition : CommandDefinition, ISmartModelCommand<Common.Models.SMMetaClass>
+    public class EditMetaClassCommandDefinition : CommandDefinition, ISmartModelCommand<CYVIVEX.SmartModelling.Common.Models.SMMetaClass>
     {
         /// <summary>
         /// Handlers bind to this name, so it must stay unique and stable.

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using CYVIVEX.WPF.Gemini.Framework.Resources;
 using CYVIVEX.WPF.Gemini.Framework.Services;
 using Microsoft.Win32;
 using CYVIVEX.SmartModelling.Common.Models;

@@ -9,7 +9,6 @@ using Syncfusion.UI.Xaml.Grid;
 using CYVIVEX.SmartModelling.UI.Common.DragDrop;
 using CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.ViewModels;
 using CYVIVEX.SmartModelling.UI.Modules.InheritanceGraph.ViewModels.Elements;
-using CYVIVEX.SmartModelling.UI.Utils;
 using CYVIVEX.SmartModelling.UI.ViewModel;
 using static CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.ViewModels.BulkEditorViewModel;
 

@@ -5,7 +5,6 @@ using CYVIVEX.WPF.Gemini.Framework;
 using CYVIVEX.WPF.Gemini.Framework.Commands;
 using CYVIVEX.WPF.Gemini.Framework.Services;
 using CYVIVEX.WPF.Gemini.Framework.Threading;
-using CYVIVEX.SmartModelling.UI.Modules.Commands.ViewModels;
 using CYVIVEX.SmartModelling.UI.Content.Modules.ApplicationBrowser.ViewModels;
 using CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.ViewModels;
 using CYVIVEX.SmartModelling.UI.Interfaces;

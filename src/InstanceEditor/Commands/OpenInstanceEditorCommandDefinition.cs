@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using System.Windows.Input;
 using CYVIVEX.WPF.Gemini.Framework.Commands;
 using CYVIVEX.WPF.Gemini.Framework.Menus;
-using CYVIVEX.SmartModelling.UI.Modules.Commands.ViewModels;
 using CYVIVEX.SmartModelling.UI.Modules;
 using CYVIVEX.SmartModelling.UI.Interfaces;
 

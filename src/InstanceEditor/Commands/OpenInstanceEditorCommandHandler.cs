@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using CYVIVEX.WPF.Gemini.Framework.Commands;
 using CYVIVEX.WPF.Gemini.Framework.Services;
 using CYVIVEX.WPF.Gemini.Framework.Threading;
-using CYVIVEX.SmartModelling.UI.Modules.Commands.ViewModels;
 using CYVIVEX.SmartModelling.UI.Modules;
 using CYVIVEX.SmartModelling.UI.Interfaces;
 

@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using CYVIVEX.WPF.Gemini.Framework;
 using CYVIVEX.WPF.Gemini.Framework.Services;
 using CYVIVEX.SmartModelling.UI.ViewModel;
-using CYVIVEX.SmartModelling.UI.Modules.Commands.ViewModels;
 using CYVIVEX.SmartModelling.UI.Modules.InheritanceGraph.ViewModels.Elements;
 using CYVIVEX.SmartModelling.UI.Interfaces;
 

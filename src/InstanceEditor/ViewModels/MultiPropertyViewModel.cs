@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CYVIVEX.SmartModelling.UI.Modules.InheritanceGraph.ViewModels.Elements;
-using CYVIVEX.Reflection;
 using CYVIVEX.SmartModelling.UI.ViewModel;
 using CYVIVEX.SmartModelling.Common.Models;
 using CYVIVEX.SmartModelling.UI.Modules.Worksheet.ViewModels;
