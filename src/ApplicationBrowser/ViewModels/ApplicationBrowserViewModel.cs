@@ -243,6 +243,11 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.ApplicationBrowser.ViewModel
 
         void ClearAllChanges()
         {
+            var unsavedObjects = SmartModelerObjectService.CYVIVEXEnvironment.UnsavedObjects();
+            if (unsavedObjects != null)
+            {
+                unsavedObjects.ShallowDiscardAllItems();
+            }
         }
 
         //# IDropable
