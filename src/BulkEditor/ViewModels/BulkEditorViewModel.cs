@@ -1036,12 +1036,11 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.ViewModels
             OnColumnsLoaded(this);
         }
 
-        List<GridColumn> _fixedColumns;
         List<Syncfusion.UI.Xaml.Grid.GridColumn> _sfDataGridFixedColumns = new List<Syncfusion.UI.Xaml.Grid.GridColumn>();
         /// <summary>
-        /// _fixedColumns is never assigned, so reading this property throws NullReferenceException.
+        /// The number of fixed columns that UpdateFixedSfDataGridColumns placed at the front.
         /// </summary>
-        public int FixedColumnCount { get { return _fixedColumns.Count; } }
+        public int FixedColumnCount { get { return _sfDataGridFixedColumns.Count; } }
 
 
 

@@ -8,6 +8,8 @@ using System.Windows.Media.Animation;
 using Syncfusion.UI.Xaml.Grid;
 using CYVIVEX.SmartModelling.UI.Common.DragDrop;
 using CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.ViewModels;
+using CYVIVEX.SmartModelling.UI.Interfaces;
+using CYVIVEX.SmartModelling.UI.Modules.ApplicationGraph.ViewModels.Elements;
 using CYVIVEX.SmartModelling.UI.Modules.InheritanceGraph.ViewModels.Elements;
 using CYVIVEX.SmartModelling.UI.ViewModel;
 using static CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.ViewModels.BulkEditorViewModel;
@@ -46,6 +48,7 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.Views
          // The view model's column collection is assigned as a whole rather than copied column by
          // column.
          dataGrid.Columns = ViewModel.SfDataGridColumns;
+         dataGrid.FrozenColumnCount = ViewModel.FixedColumnCount;
       }
 
       BulkEditorViewModel ViewModel
@@ -102,12 +105,49 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.Views
          ViewModel.SelectionChanged(itemList);
       }
 
+      private void DataGrid_CurrentCellEndEdit(object sender, CurrentCellEndEditEventArgs e)
+      {
+         ViewModel.SetDirty();
+      }
+
       private void DataGrid_AddNewRowInitiating(object sender, AddNewRowInitiatingEventArgs e)
       {
          // The view model creates the object for the add-new row, but it is only added to the
          // model once the row validates.
          e.NewObject = ViewModel.AddNewInstance();
       }
+
+      #region SubRoots and QueryItems
+
+      private void SubRoot_Click(object sender, RoutedEventArgs e)
+      {
+         ViewModel.UpdateSubContent();
+      }
+
+      private void SubRoots_SelectionChanged(object sender, SelectionChangedEventArgs e)
+      {
+         ViewModel.RootSelectionChanged(subRoots.SelectedItem as IInstancesViewModel);
+      }
+
+      private void SubRoots_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+      {
+         var sub = subRoots.SelectedItem as MetaClassViewModel;
+         if (sub != null)
+         {
+            ViewModel.MakeSubToRoot(sub);
+         }
+      }
+
+      private void QueryItems_KeyDown(object sender, KeyEventArgs e)
+      {
+         var item = queryItems.SelectedItem as QueryItemViewModel;
+         if (e.Key == Key.Delete && item != null)
+         {
+            ViewModel.RemoveQueryItem(item);
+         }
+      }
+
+      #endregion
 
       #region ColumnSearch
 

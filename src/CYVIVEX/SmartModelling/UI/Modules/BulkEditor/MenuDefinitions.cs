@@ -15,5 +15,7 @@ namespace CYVIVEX.SmartModelling.UI.Modules.BulkEditor
         public static MenuItemGroupDefinition SMMenuProjectContentGroup = new MenuItemGroupDefinition(CYVIVEX.SmartModelling.UI.Modules.MenuDefinitions.SMMenuProjectDefinition, 10);
         [Export]
         public static MenuItemDefinition OpenBulkEditorMenuItem = new CommandMenuItemDefinition<OpenBulkEditorCommandDefinition>(SMMenuProjectContentGroup, 1);
+        [Export]
+        public static MenuItemDefinition ConvertToQueryMenuItem = new CommandMenuItemDefinition<ConvertToQueryCommandDefinition>(SMMenuProjectContentGroup, 2);
     }
 }
