@@ -74,32 +74,22 @@ namespace CYVIVEX.WPF.Gemini.Framework.Commands
         }
     }
 
-    public abstract class CommandKeyboardShortcut
+    public class CommandKeyboardShortcut
     {
-        protected CommandKeyboardShortcut(object keyGesture, int sortOrder)
+        public CommandKeyboardShortcut(object keyGesture, int sortOrder)
         {
             KeyGesture = keyGesture;
-            SortOrder = sortOrder;
         }
 
-        public abstract Type CommandDefinitionType { get; }
-
         public object KeyGesture { get; private set; }
-
-        public int SortOrder { get; private set; }
     }
 
     public class CommandKeyboardShortcut<TCommandDefinition> : CommandKeyboardShortcut
         where TCommandDefinition : CommandDefinition
     {
-        public CommandKeyboardShortcut(object keyGesture, int sortOrder = 5)
+        public CommandKeyboardShortcut(object keyGesture, int sortOrder)
             : base(keyGesture, sortOrder)
         {
-        }
-
-        public override Type CommandDefinitionType
-        {
-            get { return typeof(TCommandDefinition); }
         }
     }
 }
@@ -155,11 +145,6 @@ namespace CYVIVEX.WPF.Gemini.Framework.Menus
         public CommandMenuItemDefinition(MenuItemGroupDefinition group, int sortOrder)
             : base(group, sortOrder)
         {
-        }
-
-        public Type CommandDefinitionType
-        {
-            get { return typeof(TCommandDefinition); }
         }
     }
 }

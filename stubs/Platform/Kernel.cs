@@ -104,6 +104,14 @@ namespace CYVIVEX.Kernel
         }
     }
 
+    public class RelationalObject : BaseClass
+    {
+        public RelationalObject(CYVIVEXEnvironment environment, MetaClass metaClass, string name)
+            : base(environment, metaClass, name)
+        {
+        }
+    }
+
     public class MetaClass : BaseClass
     {
         private readonly List<MetaClass> _childMetaClasses = new List<MetaClass>();
@@ -175,17 +183,6 @@ namespace CYVIVEX.Content
         internal Context Context { get; set; }
 
         internal ContentClass Parent { get; set; }
-    }
-}
-
-namespace CYVIVEX.Kernel
-{
-    public class RelationalObject : BaseClass
-    {
-        public RelationalObject(CYVIVEXEnvironment environment, MetaClass metaClass, string name)
-            : base(environment, metaClass, name)
-        {
-        }
     }
 }
 

@@ -50,7 +50,6 @@ namespace CYVIVEX.SmartModelling.UI.Services
         public enum SmartMessageItemType
         {
             Info,
-            Warning,
             CriticalError
         }
 
