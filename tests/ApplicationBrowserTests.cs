@@ -115,7 +115,7 @@ namespace CYVIVEX.SmartModelling.UI.Content.Tests
 
                 Host.WaitFor(() => node.Children.Count == 2);
                 Assert.Equal(new[] { "A1", "Name" }, node.Children.Select(c => ((ContentViewModel)c).Name));
-                Assert.Equal(1, platform.Environment.UnsavedObjects().Count);
+                Assert.Single(platform.Environment.UnsavedObjects());
             }
         }
 
@@ -164,6 +164,21 @@ namespace CYVIVEX.SmartModelling.UI.Content.Tests
                 Assert.False(node.IsChanged);
                 clear.Update(command);
                 Assert.False(command.Enabled);
+            }
+        }
+
+        [Fact]
+        public void EditingBackToTheSavedValue_ClearsIsChanged()
+        {
+            using (new Host(typeof(ApplicationBrowserViewModel)))
+            {
+                var platform = new Platform();
+                var node = BrowseContext(platform).RootObjects.Single(n => n.Name == "B");
+
+                platform.RootB.Name = "B2";
+                Assert.True(node.IsChanged);
+                platform.RootB.Name = "B";
+                Assert.False(node.IsChanged);
             }
         }
     }

@@ -98,5 +98,38 @@ namespace CYVIVEX.SmartModelling.UI.Content.Tests
                 Assert.Equal(2, second["COUNT"].PropertyValue);
             }
         }
+
+        [Fact]
+        public void MultiInstance_NullIsNoDifference_AndInstancesWithoutThePropertyAreSkipped()
+        {
+            using (var host = new Host(typeof(ApplicationBrowserViewModel)))
+            {
+                host.Shell.OpenDocument(IoC.Get<ApplicationBrowserViewModel>());
+                var pump = new SMMetaClass { Name = "Pump" };
+                pump.MetaProperties.Add(MetaProperty("NAME", PropertyTypes.String));
+                pump.MetaProperties.Add(MetaProperty("COUNT", PropertyTypes.Int32));
+                pump.MetaProperties.Add(MetaProperty("KIND", PropertyTypes.String));
+                var valve = new SMMetaClass { Name = "Valve" };
+                valve.MetaProperties.Add(MetaProperty("NAME", PropertyTypes.String));
+                var first = Instance(pump, "P1", 3, "centrifugal");
+                var second = Instance(pump, "P2", 0, null);
+                second["COUNT"].PropertyValue = null;
+                var other = new InstanceViewModel(Source.Local, null, SmartModelFactory.CreateInstanceSmartModelWithProperties(System.Guid.NewGuid(), "V1", "", valve), null);
+
+                var merged = new MultiInstanceViewModel(new List<IInstanceViewModel> { first, second, other });
+                var count = merged.Properties.Single(p => p.Name == "COUNT");
+
+                Assert.Equal("3 instances", merged.DisplayText);
+                Assert.Equal(3, count.PropertyValue);
+
+                count.PropertyValue = 7;
+                Assert.Equal(new object[] { 7, 7 }, new[] { first["COUNT"].PropertyValue, second["COUNT"].PropertyValue });
+                Assert.Null(other["COUNT"]);
+
+                host.Shell.ActiveItem.UndoRedoManager.Undo();
+                Assert.Equal(3, first["COUNT"].PropertyValue);
+                Assert.Null(second["COUNT"].PropertyValue);
+            }
+        }
     }
 }
