@@ -128,8 +128,6 @@ namespace Syncfusion.UI.Xaml.Grid
 
     public class GridSelectionChangedEventArgs : EventArgs
     {
-        public IList AddedItems { get; set; }
-
         public IList RemovedItems { get; set; }
     }
 
@@ -147,12 +145,10 @@ namespace Syncfusion.UI.Xaml.Grid
 
     public class RecordDeletingEventArgs : EventArgs
     {
-        public bool Cancel { get; set; }
     }
 
     public class CurrentCellEndEditEventArgs : EventArgs
     {
-        public RowColumnIndex RowColumnIndex { get; set; }
     }
 
     public class SearchHelper
