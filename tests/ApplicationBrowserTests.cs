@@ -91,6 +91,17 @@ namespace CYVIVEX.SmartModelling.UI.Content.Tests
         }
 
         [Fact]
+        public void NewOnContext_ShowsContextRootsInOrder()
+        {
+            using (new Host())
+            {
+                var browser = new ApplicationBrowserViewModel(new Platform().SmartModel);
+                Host.WaitFor(() => browser.RootObjects.Count == 2 && !browser.IsBusy);
+                Assert.Equal(new[] { "A", "B" }, browser.RootObjects.Select(n => n.Name));
+            }
+        }
+
+        [Fact]
         public void SetSelectedItem_LoadsChildrenAndPossibleChildren_AndHandsNodeToContentEditor()
         {
             using (new Host(typeof(ApplicationBrowserViewModel), typeof(ContentEditorStandIn)))

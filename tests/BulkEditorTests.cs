@@ -1,4 +1,3 @@
-using System.Collections.Specialized;
 using System.Linq;
 using CYVIVEX.SmartModelling.Common;
 using CYVIVEX.SmartModelling.Common.Models;
@@ -61,9 +60,10 @@ namespace CYVIVEX.SmartModelling.UI.Content.Tests
             var settings = BulkEditor.Default;
             try
             {
-                settings.FixedColumns = new StringCollection { "NAME", "DESCR", "STATUS" };
+                var page = new BulkEditorSettingsViewModel();
+                page.FixedColumns = "NAME, DESCR,STATUS";
 
-                new BulkEditorSettingsViewModel().ApplyChanges();
+                page.ApplyChanges();
                 settings.Reload();
 
                 Assert.Equal(new[] { "NAME", "DESCR", "STATUS" }, settings.FixedColumns.Cast<string>());

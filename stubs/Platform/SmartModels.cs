@@ -41,7 +41,7 @@ namespace CYVIVEX.SmartModelling.Common.Models
             get { return string.IsNullOrWhiteSpace(Description) ? Name : Description; }
         }
 
-        public SMObject Clone()
+        public virtual SMObject Clone()
         {
             return (SMObject)MemberwiseClone();
         }
@@ -116,11 +116,21 @@ namespace CYVIVEX.SmartModelling.Common.Models
     {
         public SMMetaClass Parent { get; set; }
 
-        public List<SMMetaClass> Derivates { get; } = new List<SMMetaClass>();
+        public List<SMMetaClass> Derivates { get; private set; } = new List<SMMetaClass>();
 
-        public List<SMMetaProperty> MetaProperties { get; } = new List<SMMetaProperty>();
+        public List<SMMetaProperty> MetaProperties { get; private set; } = new List<SMMetaProperty>();
 
-        public SMCollection<SMInstance> Instances { get; } = new SMCollection<SMInstance>();
+        public SMCollection<SMInstance> Instances { get; private set; } = new SMCollection<SMInstance>();
+
+        public override SMObject Clone()
+        {
+            var clone = (SMMetaClass)base.Clone();
+            clone.Derivates = new List<SMMetaClass>(Derivates);
+            clone.MetaProperties = new List<SMMetaProperty>(MetaProperties);
+            clone.Instances = new SMCollection<SMInstance>();
+            clone.Instances.AddRange(Instances);
+            return clone;
+        }
 
         public IEnumerable<SMProperty> AllMetaProperties()
         {
@@ -140,9 +150,19 @@ namespace CYVIVEX.SmartModelling.Common.Models
     {
         public SMMetaClass FilterClass { get; set; }
 
-        public SMCollection<SMQueryItem> QueryItems { get; } = new SMCollection<SMQueryItem>();
+        public SMCollection<SMQueryItem> QueryItems { get; private set; } = new SMCollection<SMQueryItem>();
 
-        public SMCollection<SMInstance> Instances { get; } = new SMCollection<SMInstance>();
+        public SMCollection<SMInstance> Instances { get; private set; } = new SMCollection<SMInstance>();
+
+        public override SMObject Clone()
+        {
+            var clone = (SMQuery)base.Clone();
+            clone.QueryItems = new SMCollection<SMQueryItem>();
+            clone.QueryItems.AddRange(QueryItems);
+            clone.Instances = new SMCollection<SMInstance>();
+            clone.Instances.AddRange(Instances);
+            return clone;
+        }
     }
 
     public class SMQueryItem : SMObject

@@ -224,6 +224,27 @@ namespace CYVIVEX.SmartModelling.UI.Modules.InheritanceGraph.ViewModels.Elements
         {
             get { return _properties.FirstOrDefault(p => p.Name == propertyName); }
         }
+
+        public InstancePropertyMap PropertyMap
+        {
+            get { return new InstancePropertyMap(this); }
+        }
+    }
+
+    public class InstancePropertyMap
+    {
+        private readonly InstanceViewModel _instance;
+
+        public InstancePropertyMap(InstanceViewModel instance)
+        {
+            _instance = instance;
+        }
+
+        public object this[string propertyName]
+        {
+            get { return _instance[propertyName]?.PropertyValue; }
+            set { _instance[propertyName].PropertyValue = value; }
+        }
     }
 
     public abstract class InstancesViewModel : ViewModel.SmartModelViewModel, IInstancesViewModel

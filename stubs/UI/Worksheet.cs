@@ -99,7 +99,7 @@ namespace CYVIVEX.SmartModelling.UI.Modules.Worksheet.ViewModels
 
         protected void RequestRefresh()
         {
-            Refresh();
+            OnSituationUpdate(this, Situation, FetchCancellationToken());
         }
 
         public void OnSmartModelChanged(SMObject model, SmartModelDelta delta)

@@ -49,7 +49,10 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.ApplicationBrowser.ViewModel
         [ImportingConstructorAttribute]
         public ApplicationBrowserViewModel() { }
 
-        public ApplicationBrowserViewModel(SMContext context) { }
+        public ApplicationBrowserViewModel(SMContext context)
+        {
+            CurrentContext = context;
+        }
         #endregion
 
         #region properties

@@ -1333,8 +1333,8 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.ViewModels
             if (convert)
             {
                 // The new query filters on the current class and starts with all of that class's
-                // instances. It opens in a new editor, and the dropped property, which may be
-                // null, becomes the first query item.
+                // instances. It opens in a new editor, and a dropped property, when one is given,
+                // becomes the first query item.
                 var query = SmartModelFactory.CreateQuerySmartModel(Guid.NewGuid(), SmartModelerObjectService.GetSettingForNewObject(typeof(SMQuery)).NamespaceResult, SmartModelerObjectService.GetSettingForNewObject(typeof(SMQuery)).NameResult, $"Query for {RootObject.SmartModel.Description}", RootObject.SmartModel as SMMetaClass);
                 query.Instances.AddAll(query.FilterClass.Instances);
                 var vm = new QueryViewModel(Source.Local, query, this);
@@ -1346,7 +1346,8 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.ViewModels
 
                 var bevm = vmBE as BulkEditorViewModel;
                 bevm.RootObject = vm;
-                bevm.AddQueryItem(query, metaProperty);
+                if (metaProperty != null)
+                    bevm.AddQueryItem(query, metaProperty);
             }
         }
         #endregion
