@@ -18,7 +18,7 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.Templates
 
             // The checks run in order and a later match overwrites an earlier one, so the last
             // applicable type wins.
-            if (item is PropertyViewModel propVM) mProp = propVM.MetaProperty.SmartModel;
+            if (item is PropertyViewModel propVM) mProp = propVM.MetaProperty?.SmartModel;
             if (item is MetaPropertyViewModel metaVM) mProp = metaVM.SmartModel;
 
             if (item is SMProperty sProp) mProp = sProp.MetaProperty;

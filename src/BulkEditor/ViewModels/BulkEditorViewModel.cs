@@ -507,12 +507,9 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.ViewModels
         {
             if (QueryMode)
             {
-                var item = QueryItemObjects.FirstOrDefault(a => a.IsSelected);
-                if (item != null)
+                foreach (var item in QueryItemObjects.Where(a => a.IsSelected).ToList())
                 {
-                    ((QueryViewModel)RootObject).SmartModel.QueryItems.Remove(item.SmartModel);
-                    OnSmartModelChanged(RootObject.SmartModel,
-                                        DependencyRemoved.Instance);
+                    RemoveQueryItem(item);
                 }
             }
             else
@@ -1014,11 +1011,12 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.ViewModels
         protected async Task UpdateColumns(CancellationToken? cancelToken, List<SMMetaProperty> metaProperties)
         {
             // Column templates are chosen against the view, so column building waits until the
-            // view is attached, polling every 20 ms. The token is checked only after the view
-            // appears.
+            // view is attached, polling every 20 ms and checking the token after each wait.
             while (!_viewAttached)
             {
                 await Task.Delay(20);
+                if (cancelToken != null)
+                    cancelToken.Value.ThrowIfCancellationRequested();
             }
 
             if (cancelToken != null)

@@ -30,7 +30,11 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.Views
       {
          // DataContext must already be a BulkEditorViewModel when Loaded fires. The ViewModel
          // property casts it directly, so another type throws and a missing one fails here.
+         // Loaded fires again each time the view is shown, so the handlers are removed before
+         // they are added.
+         ViewModel.ColumnsLoaded -= ViewModel_ColumnsLoaded;
          ViewModel.ColumnsLoaded += ViewModel_ColumnsLoaded;
+         ViewModel.ColumnsCleared -= ViewModel_ColumnsCleared;
          ViewModel.ColumnsCleared += ViewModel_ColumnsCleared;
 
          // Replaces the grid's default row drag handling, so drags start only from the first
@@ -96,7 +100,8 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.Views
                   instanceVM = (item as GridRowInfo).RowData as InstanceViewModel;
                }
 
-               if (instanceVM != null)
+               // A row that still has selected cells stays selected.
+               if (instanceVM != null && !itemList.Contains(instanceVM))
                   instanceVM.IsSelected = false;
             }
          }
