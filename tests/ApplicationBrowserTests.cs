@@ -151,6 +151,13 @@ namespace CYVIVEX.SmartModelling.UI.Content.Tests
                 Assert.Equal("A2", node.Name);
                 confirm.Update(command);
                 Assert.False(command.Enabled);
+
+                platform.RootA.Name = "A3";
+                confirm.Update(command);
+                SmartModelerObjectService.CYVIVEXEnvironment = null;
+                confirm.Update(command);
+                confirm.Run(command);
+                Assert.True(node.IsChanged);
             }
         }
 

@@ -203,7 +203,7 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.ApplicationBrowser.ViewModel
         /// </summary>
         private void SaveAllData()
         {
-            var unsavedObjects = SmartModelerObjectService.CYVIVEXEnvironment.UnsavedObjects();
+            var unsavedObjects = SmartModelerObjectService.CYVIVEXEnvironment?.UnsavedObjects();
             if (unsavedObjects != null)
             {
                 unsavedObjects.ShallowSaveAllItems();
@@ -225,9 +225,9 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.ApplicationBrowser.ViewModel
 
         void ICommandHandler<ConfirmCommandDefinition>.Update(Command command)
         {
-            // Enabled only while the environment reports unsaved objects; when it returns null the
-            // enabled state is left as it was.
-            if (SmartModelerObjectService.CYVIVEXEnvironment.UnsavedObjects() != null)
+            // Enabled only while the environment reports unsaved objects; without an environment,
+            // or when it returns null, the enabled state is left as it was.
+            if (SmartModelerObjectService.CYVIVEXEnvironment?.UnsavedObjects() != null)
                 command.Enabled = SmartModelerObjectService.CYVIVEXEnvironment.UnsavedObjects().Count > 0;
         }
 
@@ -240,13 +240,13 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.ApplicationBrowser.ViewModel
 
         void ICommandHandler<ClearCommandDefinition>.Update(Command command)
         {
-            if (SmartModelerObjectService.CYVIVEXEnvironment.UnsavedObjects() != null)
+            if (SmartModelerObjectService.CYVIVEXEnvironment?.UnsavedObjects() != null)
                 command.Enabled = SmartModelerObjectService.CYVIVEXEnvironment.UnsavedObjects().Count > 0;
         }
 
         void ClearAllChanges()
         {
-            var unsavedObjects = SmartModelerObjectService.CYVIVEXEnvironment.UnsavedObjects();
+            var unsavedObjects = SmartModelerObjectService.CYVIVEXEnvironment?.UnsavedObjects();
             if (unsavedObjects != null)
             {
                 unsavedObjects.ShallowDiscardAllItems();
