@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Caliburn.Micro;
@@ -57,6 +58,18 @@ namespace CYVIVEX.SmartModelling.UI.Content.ViewModel
         }
 
         /// <summary>
+        /// Unhooks the content events, so a node dropped by a reload no longer handles them.
+        /// </summary>
+        private void ReleaseContent()
+        {
+            if (_content != null)
+            {
+                _content.ObjectChanged -= _content_ObjectChanged;
+                _content.Saved -= _content_Saved;
+            }
+        }
+
+        /// <summary>
         /// Builds smart models on a worker task, then creates view models on the UI thread; both
         /// the Children and PossibleChildren lists are replaced, not merged.
         /// </summary>
@@ -95,6 +108,8 @@ namespace CYVIVEX.SmartModelling.UI.Content.ViewModel
                         {
                             try
                             {
+                                foreach (var child in Children.OfType<ContentViewModel>())
+                                    child.ReleaseContent();
                                 Children.Clear();
                                 foreach (var item in ret.Result.Item1)
                                 {
