@@ -212,7 +212,7 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.ViewModels
                 IoC.Get<IInstanceEditorModule>().SelectedObject =
                     new MultiInstanceViewModel(selection);
 
-                SmartModelerUIService.SelectedObjects = selection.OfType<ViewModelBase>().Select(d => d).ToList();
+                SmartModelerUIService.SelectedObjects = selection.OfType<ViewModelBase>().ToList();
             }
         }
 
@@ -873,18 +873,17 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.ViewModels
 
                     RequestRefresh();
                 }
-                catch (OperationCanceledException ct)
+                catch (OperationCanceledException canceled)
                 {
-                    oce = ct;
+                    oce = canceled;
                 }
 
                 // On cancellation the partly loaded view is cleared and the exception is rethrown,
                 // leaving callers with an empty editor and not a half-built one.
                 if (oce != null)
                 {
-                    OperationCanceledException oce2 = (OperationCanceledException)oce;
                     await Clear();
-                    throw (oce2);
+                    throw oce;
                 }
             }
             finally
@@ -999,10 +998,7 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.ViewModels
             if (smc != null)
             {
                 allMetaproperties.AddRange(smc.AllMetaProperties()
-                                                    .Select((m, T) =>
-                                                                    {
-                                                                        return m.MetaProperty;
-                                                                    }));
+                                                    .Select(m => m.MetaProperty));
             }
 
             await UpdateColumns(cancelToken, allMetaproperties);
@@ -1148,7 +1144,6 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.ViewModels
             CancellationToken? cancelToken = null)
         {
             List<InstanceViewModel> notPresent = new List<InstanceViewModel>();
-            InstanceViewModel x;
             lock (_instanceLock)
             {
 
@@ -1181,14 +1176,14 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.ViewModels
                             // registered in _instances. A non-null result is the existing row,
                             // which keeps its identity so the grid selection and edits survive a
                             // reload.
-                            x = AddOrGetInstance(item);
+                            var existing = AddOrGetInstance(item);
 
-                            if (x != null)
+                            if (existing != null)
                             {
                                 // The existing row takes the newer model, and taking it off
                                 // surplus keeps it from being removed afterwards.
-                                x.SmartModel = item.SmartModel;
-                                surplus.Remove(x);
+                                existing.SmartModel = item.SmartModel;
+                                surplus.Remove(existing);
                             }
                             else
                             {
@@ -1467,7 +1462,7 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.ViewModels
         }
 
         /// <see cref="WorksheetViewModel.ShowSituation" />
-        public override async Task ShowSituation(Situation situation, Source primarySouce, CancellationToken? token, string worksheetInfo = null)
+        public override async Task ShowSituation(Situation situation, Source primarySource, CancellationToken? token, string worksheetInfo = null)
         {
             lock (this)
             {

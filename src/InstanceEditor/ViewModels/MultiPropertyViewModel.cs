@@ -61,10 +61,10 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.InstanceEditor.ViewModels
         internal void AddInstance(IInstanceViewModel instance)
         {
             Instances.Add(instance);
-            GetiInstanceValues();
+            GetInstanceValues();
         }
 
-        private void GetiInstanceValues()
+        private void GetInstanceValues()
         {
             // Captured once, so each instance is compared with the original shared value and never
             // with the placeholder.
