@@ -46,7 +46,7 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.ApplicationBrowser.ViewModel
         #endregion
 
         #region constructors
-        [ImportingConstructorAttribute]
+        [ImportingConstructor]
         public ApplicationBrowserViewModel() { }
 
         public ApplicationBrowserViewModel(SMContext context)
@@ -268,10 +268,7 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.ApplicationBrowser.ViewModel
         /// </summary>
         public bool PostCheckData(object data)
         {
-            if (data != null)
-                return true;
-            else
-                return false;
+            return data != null;
         }
 
         public void TargetLeft()
@@ -288,7 +285,7 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.ApplicationBrowser.ViewModel
             if (dataTypes.Contains(typeof(PickerItemViewModel)))
             {
                 var item = data as PickerItemViewModel;
-                if (item is PickerItemViewModel)
+                if (item != null)
                 {
                     if (item.SmartModel is SMContext)
                     {

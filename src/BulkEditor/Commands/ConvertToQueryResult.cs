@@ -22,9 +22,7 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.Commands
 
         public void Execute(CoroutineExecutionContext context)
         {
-            MessageBoxResult result = MessageBoxResult.Yes;
-            // The Yes set above is always overwritten by the dialog's answer.
-            result = MessageBox.Show($"Do you want to create a query for {_metaClass.DisplayText}?", "Confirm",
+            MessageBoxResult result = MessageBox.Show($"Do you want to create a query for {_metaClass.DisplayText}?", "Confirm",
                 MessageBoxButton.YesNo, MessageBoxImage.Question);
 
             // Completed is raised without a null check, so a subscriber must be attached before

@@ -32,7 +32,7 @@ namespace CYVIVEX.SmartModelling.UI.Content.Modules.BulkEditor.Templates
             if (item is MetaPropertyViewModel metaVM) mProp = metaVM.SmartModel;
 
             if (item is SMProperty sProp) mProp = sProp.MetaProperty;
-            if (item is SMMetaProperty sMProp) mProp = item as SMMetaProperty;
+            if (item is SMMetaProperty sMProp) mProp = sMProp;
 
             if (mProp is SMMetaProperty metaProp)
             {

@@ -37,8 +37,8 @@ namespace CYVIVEX.SmartModelling.UI.Content.ViewModel
             _content = provider.FindCYVIVEXObject(_context.Environment, SmartModel) as ContentClass;
             if (_content != null)
             {
-                _content.ObjectChanged += new BaseClass.BaseClassEventHandler(_content_ObjectChanged);
-                _content.Saved += new BaseClass.BaseClassEventHandler(_content_Saved);
+                _content.ObjectChanged += _content_ObjectChanged;
+                _content.Saved += _content_Saved;
             }
         }
 
